@@ -596,14 +596,14 @@ public partial class Menus : MonoBehaviour
 	//This if gets executed probably whenever YOU leave a room, inaccurate OR more reliable
 	public virtual void GameCenterPlayerDisconnected(string message) {
 		if (!GameCenterYouDisconnectedRecently && GameMode != 0 && !IsSim && !IsSinglePlayer) {
-			SendMessage("LoadGame",0);
+			SendMessage("LoadGame",(object)0);
 			Popup(Loc.L("OpponentDisconnected"),Loc.L("SoreLoser"));
 		}
 	}
 	
 	public virtual void AsyncOpponentDisconnected() {
 		if (GameMode != 0 && IsSim) {
-			Menu.SendMessage("LoadGame",0);
+			Menu.SendMessage("LoadGame",(object)0);
 			Menu.Popup(Loc.L("OpponentDisconnected"),Loc.L("SoreLoser"));	
 		}
 	}	
