@@ -5,7 +5,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -51,6 +50,7 @@ public static class Program
 
 	static void Main() {
 		Build();
+		Frames(0.1f);
 		var Lines = new BlockingCollection<string>();
 		new Thread(() => {
 			string Line;
