@@ -39,7 +39,7 @@ namespace UnityEngine
 		static List<Routine> Running = new List<Routine>();
 		internal static List<MonoBehaviour> Starting = new List<MonoBehaviour>();
 		static DateTime LastFrame = DateTime.Now;
-		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		internal const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 		public void StartCoroutine(IEnumerator Steps) { Step(new Routine { Owner = this, Steps = Steps }); }
 		public void StartCoroutine(string Method) { Step(new Routine { Owner = this, Name = Method, Steps = (IEnumerator)Call(this, Method) }); }
@@ -104,8 +104,7 @@ namespace UnityEngine
 		public void SendMessage(string Method, object Value, SendMessageOptions Options) {
 			var Received = false;
 			foreach (var Receiver in Components.ToArray()) {
-				var Found = Receiver.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-					.FirstOrDefault(M => M.Name == Method && M.GetParameters().Length <= 1);
+				var Found = Receiver.GetType().GetMethods(MonoBehaviour.Members).FirstOrDefault(M => M.Name == Method && M.GetParameters().Length <= 1);
 				if (Found == null) continue;
 				Received = true;
 				var Result = Found.Invoke(Receiver, Found.GetParameters().Length == 0 ? null : new[] { Value });
