@@ -265,7 +265,8 @@ public partial class Menus : MonoBehaviour
 			Form = null;
 			
 			yield return data;
-			if (string.IsNullOrEmpty(data.error)) if (data.text == "1" || data.text == "2") yield break;
+			if (string.IsNullOrEmpty(data.error)) if (data.text == "1" || data.text == "2") { data.Dispose(); yield break; }
+			data.Dispose();
 		}
 	}
 	//==============================================================
@@ -353,7 +354,7 @@ public partial class Menus : MonoBehaviour
 		//10^1 for example would be 10, then if 1.35001 is the variable than multiplying 1.35001 by 10 and rounding would create 13.5001, round again to 14, then divide by 10 to get 1.4
 		//This is just a reminder for future developments that may have involved this method: It has eerialy similar functionality as @DecimalFormat
 		var TenPow = Mathf.Pow(10.0f,SpotsAfterDecimal);
-		var HundPow = Mathf.Pow(100.0f,SpotsAfterDecimal);
+		var HundPow = Mathf.Pow(10.0f,SpotsAfterDecimal-1);
 		var TrimmedValue = (Mathf.Round(Variable*TenPow)/TenPow).ToString("F"+SpotsAfterDecimal);
 		if (SpotsAfterDecimal != 0) {
 			if ((Mathf.Round(Variable*TenPow)/TenPow) == (Mathf.Round(Variable*HundPow)/HundPow)) TrimmedValue = Variable.ToString("F"+(SpotsAfterDecimal-1));
@@ -419,6 +420,7 @@ public partial class Menus : MonoBehaviour
 			}
 			if (WillRematch < 0.2f) { //That player bails on the game
 				SendMessage("RematchDeniedByOpponent",SendMessageOptions.DontRequireReceiver);
+				if (Call != null) Call.Dispose();
 				yield break;
 			}
 			
@@ -446,6 +448,7 @@ public partial class Menus : MonoBehaviour
 				else {
 					SendMessage("RematchDeniedByOpponent",SendMessageOptions.DontRequireReceiver);
 				}
+				Call.Dispose();
 			}
 
 			Counter = 0;
@@ -453,7 +456,7 @@ public partial class Menus : MonoBehaviour
 				Counter += Time.deltaTime;
 				yield return null;
 			}
-			if (IsSim == YES) { //Your opponent didn't connect in time, they quit
+			if (IsSim == YES && !WaitingForRematch) { //Your opponent didn't connect in time, they quit
 				SendMessage("RematchDeniedByOpponent",SendMessageOptions.DontRequireReceiver);
 			}
 		}

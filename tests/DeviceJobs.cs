@@ -54,6 +54,6 @@ public class DeviceJobs
 	public void NumbersAreTrimmedForTheMatchScreens() {
 		var Menu = World.Begin();
 		Assert.Equal("3.1 3", Menus.RoundToTenths(3.14f) + " " + Menus.RoundToTenths(2.96f));
-		Assert.Equal("1.4 .4", Menu.MultiplayerTrimValue(1.35f, 1) + " " + Menu.MultiplayerTrimValue(0.35f, 1));
+		Assert.Equal("1.4 .4 1.4 1", Menu.MultiplayerTrimValue(1.35f, 1) + " " + Menu.MultiplayerTrimValue(0.35f, 1) + " " + Menu.MultiplayerTrimValue(1.4f, 1) + " " + Menu.MultiplayerTrimValue(1f, 1));
 	}
 }
