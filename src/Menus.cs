@@ -131,7 +131,7 @@ public partial class Menus : MonoBehaviour
 	
 	public virtual void AddFriend() {
 		var fail = Get("FriendEnterBoxBody").guiText;
-		var code = ((Get("FriendCodeText").guiText).text).ToUpper();
+		var code = Get("FriendCodeText").guiText.text.ToUpper();
 		if (code.Length != 6) {
 			fail.text = Loc.L("LengthWarning_1") + " 6 " + Loc.L("LengthWarning_2");
 		}
@@ -152,10 +152,10 @@ public partial class Menus : MonoBehaviour
 	public virtual void FriendCompleted(string[] Message) {
 		//1 means that it was added successfully
 		var fail = Get("FriendEnterBoxBody").guiText;
-		var Check = (Message[0]);
+		var Check = Message[0];
 		if (Check == "1") {
 			string PossibleDate = string.Empty;
-			if (Message.Length >= 2) PossibleDate = (WWW.UnEscapeURL(Message[1]));
+			if (Message.Length >= 2) PossibleDate = WWW.UnEscapeURL(Message[1]);
 			fail.text = Loc.L("Added");
 			Score("friends");
 			SendMessage("AddFriends",Saver.GetInt("friends"),SendMessageOptions.DontRequireReceiver); //Succeded
@@ -273,18 +273,16 @@ public partial class Menus : MonoBehaviour
 	public virtual void StartMatch(string Message) {
 		print(Message);
 		var Section = Regex.Split(Message,",,,,");
-		var BackendData = Regex.Split(Section[0].ToString(),",");
-		var Temp1 = BackendData[0];
-		var Temp2 = BackendData[1];
-		var SentMode = int.Parse(Temp1);
-		OpponentDatabaseID = int.Parse(Temp2);
+		var BackendData = Regex.Split(Section[0],",");
+		var SentMode = int.Parse(BackendData[0]);
+		OpponentDatabaseID = int.Parse(BackendData[1]);
 		if (GameMode == 0) {
-			OpponentName = WWW.UnEscapeURL(BackendData[2].ToString()); //Multiplayer, opponent name
+			OpponentName = WWW.UnEscapeURL(BackendData[2]); //Multiplayer, opponent name
 		}
 		var RealSeed = int.Parse(BackendData[3]);
 		if (Section.Length > 2) { //This means there is a simulated match
 			IsSim = true;
-			MatchActionOpp = Section[2].ToString();
+			MatchActionOpp = Section[2];
 			NextMode = SentMode;
 			RandomSeed = RealSeed;
 			RandomSeed *= -1;
@@ -300,7 +298,7 @@ public partial class Menus : MonoBehaviour
 		}
 		
 		//This part is just the prefix
-		UnityScript.Lang.Array Parts = Regex.Split(Section[1].ToString(),",,,");
+		UnityScript.Lang.Array Parts = Regex.Split(Section[1],",,,");
 		SendMessage("MatchPrefixOpponent",Parts);
 		SendMessage("BeginGame",NextMode);
 		FoundOpponent = true;
@@ -391,11 +389,10 @@ public partial class Menus : MonoBehaviour
 	public virtual IEnumerator RematchProcessBegan() {
 		//Sync yourself with your opponent
 		WWW Call = null;
-		var YES = true;
 		RematchResponse = 0; //0 equals unrecieved, 1 accepted, -1 is denied, -2 is generic error, 2 is time out
 		WaitingForRematch = false;
 		
-		if (IsSim == YES && RematchData.length == 0) {
+		if (IsSim && RematchData.length == 0) {
 			var Form = new WWWForm();
 			Form.AddField ("SystemName",App.MultiplayerName);
 			Form.AddField ("DeviceID", Settings.DeviceID);
@@ -413,7 +410,7 @@ public partial class Menus : MonoBehaviour
 		var RandomQuitWait = UnityEngine.Random.Range(6.0f,25.0f); //This can naturally decay below the wait time that is set above due to call time, it is fine
 		var WillRematch = UnityEngine.Random.Range(0.0f,1.0f);
 		
-		if (IsSim == YES) {
+		if (IsSim) {
 			while (Counter < RandomWait) {
 				Counter += Time.deltaTime;
 				yield return null;
@@ -456,7 +453,7 @@ public partial class Menus : MonoBehaviour
 				Counter += Time.deltaTime;
 				yield return null;
 			}
-			if (IsSim == YES && !WaitingForRematch) { //Your opponent didn't connect in time, they quit
+			if (IsSim && !WaitingForRematch) { //Your opponent didn't connect in time, they quit
 				SendMessage("RematchDeniedByOpponent",SendMessageOptions.DontRequireReceiver);
 			}
 		}
@@ -492,11 +489,10 @@ public partial class Menus : MonoBehaviour
 	//Recieve match message and start match
 	//===========================================================
 	public virtual void RematchStart(string Message) {
-		var YES = true;
 		HidRec("GameOver");
 		IsRematch = true;
 		
-		if (IsSim == YES && Message != string.Empty) StartMatch(Message);
+		if (IsSim && Message != string.Empty) StartMatch(Message);
 		else StartCoroutine(GameCenterMatchmakerFoundMatch(string.Empty));
 	}
 	
