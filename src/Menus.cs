@@ -352,10 +352,10 @@ public partial class Menus : MonoBehaviour
 		//10^1 for example would be 10, then if 1.35001 is the variable than multiplying 1.35001 by 10 and rounding would create 13.5001, round again to 14, then divide by 10 to get 1.4
 		//This is just a reminder for future developments that may have involved this method: It has eerialy similar functionality as @DecimalFormat
 		var TenPow = Mathf.Pow(10.0f,SpotsAfterDecimal);
-		var HundPow = Mathf.Pow(10.0f,SpotsAfterDecimal-1);
+		var TenPowOneLess = Mathf.Pow(10.0f,SpotsAfterDecimal-1);
 		var TrimmedValue = (Mathf.Round(Variable*TenPow)/TenPow).ToString("F"+SpotsAfterDecimal);
 		if (SpotsAfterDecimal != 0) {
-			if ((Mathf.Round(Variable*TenPow)/TenPow) == (Mathf.Round(Variable*HundPow)/HundPow)) TrimmedValue = Variable.ToString("F"+(SpotsAfterDecimal-1));
+			if ((Mathf.Round(Variable*TenPow)/TenPow) == (Mathf.Round(Variable*TenPowOneLess)/TenPowOneLess)) TrimmedValue = Variable.ToString("F"+(SpotsAfterDecimal-1));
 			if (TrimmedValue.Substring(0,1) == "0") TrimmedValue = TrimmedValue.Substring(1,TrimmedValue.Length-1);
 		}
 		return TrimmedValue;
