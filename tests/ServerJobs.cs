@@ -25,7 +25,7 @@ public class ServerJobs
 		Assert.Equal(1, Saver.GetInt("friends"));
 	}
 
-	// J6 then J5: the match you report is the one the next player finds
+	// The match you report is the one the next player finds
 	[Fact]
 	public void ReportedMatchIsPlayedAsSimulatedOpponent() {
 		var Menu = World.Begin();
